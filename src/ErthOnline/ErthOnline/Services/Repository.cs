@@ -1511,17 +1511,17 @@ namespace ErthOnline.Services
             if (amamAmoOmmiEnath.Count() == 1)
             {
                 AddToArticleLaws("ماده ۹۳۵ ق.م", "عمو یا عمه امی منفرد یک ششم از سهم اعمام را به قرابت می برد");
-                amamAmoOmmiEnath.First().SahmByGherabat = 1.0 / 6;
-                remainOfTarakeh -= 1.0 / 6;
+                amamAmoOmmiEnath.First().SahmByGherabat = tarakeh * (1.0 / 6);
+                remainOfTarakeh -= tarakeh * (1.0 / 6);
             }
             else if (amamAmoOmmiEnath.Count() > 1)
             {
                 AddToArticleLaws("ماده ۹۳۵ ق.م", "اعمام امی متعدد یک سوم از سهم اعمام را به قرابت و به قاعده ذکور مساوی اناث می برند");
                 foreach (var amamAmmi in amamAmoOmmiEnath)
                 {
-                    amamAmmi.SahmByGherabat = 1.0 / 3 / amamAmoOmmiEnath.Count();
+                    amamAmmi.SahmByGherabat = tarakeh * (1.0 / 3) / amamAmoOmmiEnath.Count();
                 }
-                remainOfTarakeh -= 1.0 / 3;
+                remainOfTarakeh -= tarakeh * (1.0 / 3);
             }
 
             if (amamAbiOmmi.Count() > 0)

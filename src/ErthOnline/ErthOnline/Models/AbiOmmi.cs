@@ -1,0 +1,10 @@
+namespace ErthOnline.Models
+{
+    public enum AbiOmmi
+    {
+        Unknown,
+        Abavaini,
+        Abi,
+        Ommi
+    }
+}

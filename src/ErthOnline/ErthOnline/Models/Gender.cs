@@ -1,0 +1,10 @@
+namespace ErthOnline.Models
+{
+    public enum Gender
+    {
+        Unknown,
+        Male,
+        Female,
+        Neutral
+    }
+}
