@@ -8,12 +8,12 @@ namespace ErthOnline.Services
 {
     public interface IRepository
     {
-        bool IsWorking { get; set; }
+        bool IsWorking { get; }
         string MovarethFullName { get; set; }
         bool MovarethGender { get; set; }
         decimal MovarethTarakeh { get; set; }
-        List<ArticleLaw> ArticleLaws { get; set; }
-        List<SahmolErth> SahmolErthes { get; set; }
+        List<ArticleLaw> ArticleLaws { get; }
+        List<SahmolErth> SahmolErthes { get; }
 
         event Func<string, Task> Notify;
         event Action<string, ToastLevel> NotifyOneMessage;
