@@ -5,6 +5,8 @@ using Bunit;
 using ErthOnline.Models;
 using ErthOnline.Services;
 using ErthOnline.Shared;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Xunit;
 
 namespace ErthOnline.Tests
@@ -13,7 +15,7 @@ namespace ErthOnline.Tests
     {
         private async Task<IRepository> NewCase(bool movarethIsMale, params string[] hamsaran)
         {
-            var repository = SubscribedRepository(movarethIsMale);
+            var repository = SubscribedRepository();
             await repository.NewFile(new NewMovarethVM { FullName = "مورث", Gender = movarethIsMale });
             foreach (var hamsar in hamsaran)
                 repository.AddHamsar(hamsar);
@@ -33,7 +35,7 @@ namespace ErthOnline.Tests
             var cut = Render<MainErthComponent>();
             await cut.InvokeAsync(() => Repository.LoadMovareth("samples/tabagheh1.json"));
 
-            cut.FindAll("button").Single(button => button.TextContent == "محاسبه سهم‌الارث").Click();
+            await cut.FindAll("button").Single(button => button.TextContent == "محاسبه سهم‌الارث").ClickAsync(new MouseEventArgs());
 
             var result = cut.FindComponent<CalculateErth>();
             Assert.Contains("ماد ۹۰۷ و ۹۱۱ ق.م", result.Find("table").TextContent);
@@ -43,9 +45,9 @@ namespace ErthOnline.Tests
             Assert.Equal(new[] { "13/36", "2/3", "13/36" }, son.QuerySelectorAll(".frac").Select(frac => Regex.Replace(frac.TextContent, @"\s", "")));
             Assert.Contains("260,000,000", son.TextContent);
             Assert.Contains("90,000,000", heirs["زهرا احمدی"].TextContent);
-            Assert.DoesNotContain("امیر رضایی", cut.FindComponents<TreeViewErth>()[0].Markup);
+            Assert.Empty(Repository.GetChildren()[0].Children);
 
-            cut.FindComponent<MovarethComponent>().Find("input[type=number]").Change("1000");
+            await cut.FindComponent<MovarethComponent>().Find("input[type=number]").ChangeAsync(new ChangeEventArgs { Value = "1000" });
             Assert.Empty(result.FindAll(".card .card"));
         }
 

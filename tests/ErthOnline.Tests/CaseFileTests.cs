@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Text.Json;
@@ -7,6 +8,7 @@ using ErthOnline.Services;
 using ErthOnline.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Web;
 using Xunit;
 
 namespace ErthOnline.Tests
@@ -46,15 +48,18 @@ namespace ErthOnline.Tests
             cut.Find(".modal input[type=number]").Change("1200");
             cut.Find(".modal .btn-primary").Click();
 
-            cut.WaitForAssertion(() => Assert.Equal("مرحوم جدید", cut.FindComponent<MovarethComponent>().Find("input[type=text]").GetAttribute("value")));
-            Assert.Empty(cut.FindAll(".modal"));
+            cut.WaitForAssertion(() =>
+            {
+                Assert.Equal("مرحوم جدید", cut.FindComponent<MovarethComponent>().Find("input[type=text]").GetAttribute("value"));
+                Assert.Empty(cut.FindAll(".modal"));
+                Assert.Empty(cut.FindAll(".tree-view li"));
+            });
             Assert.True(Repository.MovarethGender);
             Assert.Equal(1200, Repository.MovarethTarakeh);
             Assert.Empty(Repository.Hamsaran());
             Assert.Null(Repository.GetFather());
             Assert.Null(Repository.GetMother());
             Assert.All(new[] { Repository.GetChildren(), Repository.GetAjdad(), Repository.GetBrothersAndSisters(), Repository.GetAmam(), Repository.GetAkhval() }, Assert.Empty);
-            Assert.Empty(cut.FindAll(".tree-view li"));
         }
 
         [Fact]
@@ -70,12 +75,15 @@ namespace ErthOnline.Tests
             cut.Find(".modal select").Change("samples/tabagheh2.json");
             cut.Find(".modal .btn-primary").Click();
 
-            cut.WaitForAssertion(() => Assert.Contains("با موفقیت بارگذاری شد", cut.Find(".toast.bg-success").TextContent));
-            Assert.Equal("مرحومه سارا محمدی", cut.FindComponent<MovarethComponent>().Find("input[type=text]").GetAttribute("value"));
-            Assert.Contains("رضا کاظمی", cut.FindComponent<HamsarComponent>().Markup);
-            var trees = cut.FindComponents<TreeViewErth>();
-            Assert.Contains("یوسف محمدی", trees[1].Markup);
-            Assert.Equal(4, trees[2].FindAll(".tree-view > li").Count);
+            cut.WaitForAssertion(() =>
+            {
+                Assert.Contains("با موفقیت بارگذاری شد", cut.Find(".toast.bg-success").TextContent);
+                Assert.Equal("مرحومه سارا محمدی", cut.FindComponent<MovarethComponent>().Find("input[type=text]").GetAttribute("value"));
+                Assert.Contains("رضا کاظمی", cut.FindComponent<HamsarComponent>().Markup);
+                var trees = cut.FindComponents<TreeViewErth>();
+                Assert.Contains("یوسف محمدی", trees[1].Markup);
+                Assert.Equal(4, trees[2].FindAll(".tree-view > li").Count);
+            });
 
             await cut.InvokeAsync(Repository.Calc);
             AssertShares(Repository, 1, ("رضا کاظمی", 1.0 / 2), ("لیلا نوری", 1.0 / 6), ("یوسف محمدی", 2.0 / 15), ("حمید محمدی", 2.0 / 15), ("نرگس محمدی", 1.0 / 15));
@@ -87,19 +95,19 @@ namespace ErthOnline.Tests
             var cut = Render<MainErthComponent>();
             await cut.InvokeAsync(() => Repository.LoadMovareth("samples/tabagheh2.json"));
 
-            cut.Find("img[src='images/savefile.png']").Click();
+            await cut.Find("img[src='images/savefile.png']").ClickAsync(new MouseEventArgs());
             var saved = JSInterop.Invocations["saveAsFile"].Single().Arguments;
             Assert.Equal("مرحومه سارا محمدی.erth", saved[0]);
 
             await cut.InvokeAsync(() => Repository.NewFile(new NewMovarethVM { FullName = "دیگری" }));
-            cut.FindAll(".card-body")[0].QuerySelectorAll("img")[2].Click();
+            await cut.FindAll(".card-body")[0].QuerySelectorAll("img")[2].ClickAsync(new MouseEventArgs());
             JSInterop.VerifyInvoke("loadFileClicked");
             cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText((string)saved[1], "case.erth"));
 
             cut.WaitForAssertion(() => Assert.Equal(("مرحومه سارا محمدی", false), (Repository.MovarethFullName, Repository.IsWorking)));
             var deadBrother = Repository.GetBrothersAndSisters()[3];
             Assert.Equal(deadBrother, deadBrother.Children.Single().ParentNode);
-            cut.Find("img[src='images/savefile.png']").Click();
+            await cut.Find("img[src='images/savefile.png']").ClickAsync(new MouseEventArgs());
             Assert.Equal(saved[1], JSInterop.Invocations["saveAsFile"].Last().Arguments[1]);
             Assert.Equal("رضا کاظمی", JsonSerializer.Deserialize<JsonElement>((string)saved[1]).GetProperty("hamsaran")[0].GetProperty("fullName").GetString());
         }
@@ -107,7 +115,7 @@ namespace ErthOnline.Tests
         [Fact]
         public async Task OpenAFileThatIsNoCase_ShowsTheErrorAndKeepsTheCase()
         {
-            var messages = new System.Collections.Generic.List<(string, ToastLevel)>();
+            var messages = new List<(string, ToastLevel)>();
             Services.GetService<ToastService>().OnShow += (message, level) => messages.Add((message, level));
             var cut = Render<MainErthComponent>();
             await cut.InvokeAsync(() => Repository.LoadMovareth("samples/tabagheh1.json"));

@@ -30,12 +30,11 @@ namespace ErthOnline.Tests
         /// <summary>
         /// The repository with the subscribers that the page's components give it.
         /// </summary>
-        protected IRepository SubscribedRepository(bool movarethIsMale = true)
+        protected IRepository SubscribedRepository()
         {
             Repository.Notify += name => Task.CompletedTask;
             Repository.NotifyOneMessage += (message, level) => { };
             Repository.InvalidateResult += () => { };
-            Repository.MovarethGender = movarethIsMale;
             return Repository;
         }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Bunit;
 using ErthOnline.Models;
 using ErthOnline.Shared;
@@ -20,7 +21,7 @@ namespace ErthOnline.Tests
         }
 
         [Fact]
-        public void DeceasedDetails_EditsAndAGenderChangeEmptiesTheSpousesUntilShownAgain()
+        public async Task DeceasedDetails_EditsAndAGenderChangeEmptiesTheSpousesUntilShownAgain()
         {
             var cut = Render<MainErthComponent>();
             var movareth = cut.FindComponent<MovarethComponent>();
@@ -28,8 +29,8 @@ namespace ErthOnline.Tests
             movareth.Find("input[type=number]").Change("5000");
             Assert.Equal("مرحومه مریم", Repository.MovarethFullName);
             Assert.Equal(5000, Repository.MovarethTarakeh);
-            cut.InvokeAsync(() => Repository.AddHamsar("زوجه یک"));
-            cut.InvokeAsync(() => Repository.AddHamsar("زوجه دو"));
+            await cut.InvokeAsync(() => Repository.AddHamsar("زوجه یک"));
+            await cut.InvokeAsync(() => Repository.AddHamsar("زوجه دو"));
 
             movareth.Find("input[type=checkbox]").Change(false);
 
