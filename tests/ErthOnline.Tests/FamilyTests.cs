@@ -124,7 +124,13 @@ namespace ErthOnline.Tests
             Assert.DoesNotContain("Neutral", ajdad.Find(".modal select").InnerHtml);
             Assert.DoesNotContain("Abavaini", ajdad.FindAll(".modal select")[1].InnerHtml);
             FillAndConfirm(ajdad, "جد پدری", "Male", "Abi");
+            ajdad.Find(".card-header img").Click();
+            FillAndConfirm(ajdad, "جد پدری دوم", "Male", "Abi");
             Assert.Equal(AbiOmmi.Abi, Repository.GetAjdad().Single().AbiOmmi);
+            Assert.Contains("نسب تکراری", ajdad.Find(".alert-danger").TextContent);
+            Assert.Contains("(جد پدری دوم) قبلا اضافه شده است", ajdad.Find(".alert-danger").TextContent);
+            ajdad.Find(".alert-danger button").Click();
+            Assert.Empty(ajdad.FindAll(".alert-danger"));
 
             var brothersAndSisters = trees[2];
             brothersAndSisters.Find(".card-header img").Click();

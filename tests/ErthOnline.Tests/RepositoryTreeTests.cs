@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using ErthOnline.Models;
 using Xunit;
@@ -38,15 +39,39 @@ namespace ErthOnline.Tests
             var repository = SubscribedRepository();
             var grandfather = NewPerson("جد پدری", Gender.Male, AbiOmmi.Abi);
             repository.AddChild(null, grandfather, Tabagheh.Tabagheh2Ajdad);
-            repository.AddChild(null, NewPerson("جد پدری دوم", Gender.Male, AbiOmmi.Abi), Tabagheh.Tabagheh2Ajdad);
+            var refused = Assert.Throws<Exception>(() => repository.AddChild(null, NewPerson("جد پدری دوم", Gender.Male, AbiOmmi.Abi), Tabagheh.Tabagheh2Ajdad));
+            Assert.Contains("(جد پدری دوم) قبلا اضافه شده است", refused.Message);
             repository.AddChild(null, NewPerson("جد مادری", Gender.Male, AbiOmmi.Ommi), Tabagheh.Tabagheh2Ajdad);
             repository.AddChild(grandfather, NewPerson("پدر جد", Gender.Male, AbiOmmi.Abi), Tabagheh.Tabagheh2Ajdad);
-            repository.AddChild(grandfather, NewPerson("پدر جد دوم", Gender.Male, AbiOmmi.Abi), Tabagheh.Tabagheh2Ajdad);
+            refused = Assert.Throws<Exception>(() => repository.AddChild(grandfather, NewPerson("پدر جد دوم", Gender.Male, AbiOmmi.Abi), Tabagheh.Tabagheh2Ajdad));
+            Assert.Equal("پدر قبلا اضافه شده است", refused.Message);
             repository.AddChild(grandfather, NewPerson("مادر جد", Gender.Female, AbiOmmi.Abi), Tabagheh.Tabagheh2Ajdad);
 
             Assert.Equal(new[] { "جد پدری", "جد مادری" }, repository.GetAjdad().Select(p => p.FullName));
             Assert.Equal(new[] { "پدر جد", "مادر جد" }, grandfather.Children.Select(p => p.FullName));
             Assert.False(repository.IsWorking);
+        }
+
+        [Fact]
+        public void AddChild_AfterARemovalPutsANewChildUnderTheNodeItWasAddedTo()
+        {
+            var repository = SubscribedRepository();
+            var son = NewPerson("پسر", Gender.Male);
+            repository.AddChild(null, son, Tabagheh.Tabagheh1Children);
+            foreach (var parent in new[] { null, son }) //Among the roots and among a node's children
+            {
+                var alef = NewPerson("الف", Gender.Male);
+                var be = NewPerson("ب", Gender.Male);
+                var jim = NewPerson("ج", Gender.Male);
+                repository.AddChild(parent, alef, Tabagheh.Tabagheh1Children);
+                repository.AddChild(parent, be, Tabagheh.Tabagheh1Children);
+                repository.RemoveChild(alef, Tabagheh.Tabagheh1Children);
+                repository.AddChild(parent, jim, Tabagheh.Tabagheh1Children);
+                repository.AddChild(jim, NewPerson("فرزند ج", Gender.Female), Tabagheh.Tabagheh1Children);
+
+                Assert.Equal("فرزند ج", jim.Children.Single().FullName);
+                Assert.Null(be.Children);
+            }
         }
 
         [Fact]

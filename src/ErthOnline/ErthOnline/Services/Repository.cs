@@ -85,7 +85,7 @@ namespace ErthOnline.Services
                     switch (tabagheh)
                     {
                         case Tabagheh.Tabagheh1Children:
-                            child.IdAuto = _children.Count + 100; //Category Children: 100-199
+                            child.IdAuto = NextIdAuto(_children, 100); //Category Children: 100-199
                             _children.Add(child);
                             break;
                         case Tabagheh.Tabagheh2Ajdad:
@@ -95,19 +95,19 @@ namespace ErthOnline.Services
                             if (temp != null)
                                 throw new Exception("نسب تکراری:‌ (" + child.ToString() + ") قبلا اضافه شده است");
 
-                            child.IdAuto = _ajdad.Count + 200; //Category Grandparents: 200-299
+                            child.IdAuto = NextIdAuto(_ajdad, 200); //Category Grandparents: 200-299
                             _ajdad.Add(child);
                             break;
                         case Tabagheh.Tabagheh2BS:
-                            child.IdAuto = _brothersAndSisters.Count + 300; //Category BS: 300-399
+                            child.IdAuto = NextIdAuto(_brothersAndSisters, 300); //Category BS: 300-399
                             _brothersAndSisters.Add(child);
                             break;
                         case Tabagheh.Tabagheh3Amam:
-                            child.IdAuto = _amam.Count + 300; //Category Amam: 300-399
+                            child.IdAuto = NextIdAuto(_amam, 300); //Category Amam: 300-399
                             _amam.Add(child);
                             break;
                         case Tabagheh.Tabagheh3Akhval:
-                            child.IdAuto = _akhval.Count + 400; //Category Akhval: 400-499
+                            child.IdAuto = NextIdAuto(_akhval, 400); //Category Akhval: 400-499
                             _akhval.Add(child);
                             break;
                     }
@@ -130,7 +130,7 @@ namespace ErthOnline.Services
                         throw new Exception((child.Gender == Gender.Male ? "پدر" : "مادر") + " قبلا اضافه شده است");
 
                     child.ParentNode = p;
-                    child.IdAuto = p.IdAuto * 10 + p.Children.Count + 1;
+                    child.IdAuto = NextIdAuto(p.Children, p.IdAuto * 10 + 1);
                     child.Darajeh = p.Darajeh + 1;
                     child.Tabagheh = p.Tabagheh;
                     p.Children.Add(child);
@@ -139,11 +139,18 @@ namespace ErthOnline.Services
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                throw;
             }
             finally
             {
                 IsWorking = false;
             }
+        }
+
+        //The id after the last sibling's, so that a new node never takes the id of one still in its tree
+        private static int NextIdAuto(List<Person> siblings, int firstId)
+        {
+            return siblings.Count == 0 ? firstId : siblings.Max(p => p.IdAuto) + 1;
         }
 
         private List<Person>? GetChildrenByTabagheh(Tabagheh tabagheh)
