@@ -147,7 +147,7 @@ namespace ErthOnline.Services
             }
         }
 
-        //The id after the last sibling's, so that a new node never takes the id of one still in its tree
+        //The id after the highest of its siblings', so that a new node never takes the id of one still in its tree
         private static int NextIdAuto(List<Person> siblings, int firstId)
         {
             return siblings.Count == 0 ? firstId : siblings.Max(p => p.IdAuto) + 1;
