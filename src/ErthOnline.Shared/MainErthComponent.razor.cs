@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using ErthOnline.Models;
 namespace ErthOnline.Shared
 {
-    public class MainErthComponent : ComponentBase
+    public class MainErthComponent : ComponentBase, IDisposable
     {
         [Inject]
         private ErthOnline.Services.ToastService toastService { get; set; }
@@ -83,7 +83,7 @@ namespace ErthOnline.Shared
                 "طبقه سوم", BuildTabagheh3Body);
 
             builder.OpenComponent<Divider>(163);
-            builder.AddAttribute(164, "Type", "DividerType.Dotted");
+            builder.AddAttribute(164, "DividerType", (DividerType?)DividerType.Dotted);
             builder.CloseComponent();
 
             builder.OpenComponent<CalculateErth>(166);
@@ -249,6 +249,11 @@ namespace ErthOnline.Shared
         {
             repository.NotifyOneMessage += new Action<string, ErthOnline.Services.ToastLevel>(OnGetANotifyMessageFromRepository);
 
+        }
+
+        public void Dispose()
+        {
+            repository.NotifyOneMessage -= OnGetANotifyMessageFromRepository;
         }
 
         private void MovarethOrHamsaranHaveChaned()

@@ -32,7 +32,7 @@ namespace ErthOnline.Shared
                 modal.CloseComponent();
                 modal.AddMarkupContent(9, "\n    ");
                 modal.OpenComponent<ModalContent>(10);
-                modal.AddAttribute(11, "IsCentered", "true");
+                modal.AddAttribute(11, "IsCentered", true);
                 modal.AddAttribute(12, "ChildContent", (RenderFragment)(content =>
                 {
                     content.OpenComponent<ModalHeader>(13);

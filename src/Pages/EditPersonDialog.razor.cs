@@ -14,6 +14,7 @@ namespace ErthOnline.Shared
         [Parameter] public EventCallback<string> OnOkClicked { get; set; }
         [Parameter] public string FullName { get; set; }
         Modal ModalRef;
+        string savedFullName;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -32,7 +33,7 @@ namespace ErthOnline.Shared
                 modal.CloseComponent();
                 modal.AddMarkupContent(9, "\n    ");
                 modal.OpenComponent<ModalContent>(10);
-                modal.AddAttribute(11, "IsCentered", "true");
+                modal.AddAttribute(11, "IsCentered", true);
                 modal.AddAttribute(12, "ChildContent", (RenderFragment)(content =>
                 {
                     content.OpenComponent<ModalHeader>(13);
@@ -93,9 +94,17 @@ namespace ErthOnline.Shared
             builder.CloseComponent();
         }
 
-        private void ShowModal() => ModalRef.Show();
+        private void ShowModal()
+        {
+            savedFullName = FullName;
+            ModalRef.Show();
+        }
 
-        private void HideModal() => ModalRef.Hide();
+        private void HideModal()
+        {
+            FullName = savedFullName; //Cancel keeps the name as it was
+            ModalRef.Hide();
+        }
 
         private async Task BtnOkClicked()
         {

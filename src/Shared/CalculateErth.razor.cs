@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Components;
 
 namespace ErthOnline.Shared
 {
-    public partial class CalculateErth
+    public partial class CalculateErth : IDisposable
     {
         [Inject]
         private IRepository Repository { get; set; }
@@ -17,6 +17,11 @@ namespace ErthOnline.Shared
         protected override void OnInitialized()
         {
             Repository.InvalidateResult += OnInvalidateResult;
+        }
+
+        public void Dispose()
+        {
+            Repository.InvalidateResult -= OnInvalidateResult;
         }
 
         private void OnInvalidateResult()

@@ -1,10 +1,11 @@
+using System;
 using System.Threading.Tasks;
 using ErthOnline.Services;
 using Microsoft.AspNetCore.Components;
 
 namespace ErthOnline.Shared
 {
-    public partial class MovarethComponent
+    public partial class MovarethComponent : IDisposable
     {
         [Inject]
         private IRepository Repository { get; set; }
@@ -15,6 +16,11 @@ namespace ErthOnline.Shared
         protected override void OnInitialized()
         {
             Repository.Notify += OnRepositoryChanged;
+        }
+
+        public void Dispose()
+        {
+            Repository.Notify -= OnRepositoryChanged;
         }
 
         private async Task OnRepositoryChanged(string movarethName)

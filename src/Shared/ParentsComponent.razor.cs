@@ -1,10 +1,11 @@
+using System;
 using System.Threading.Tasks;
 using ErthOnline.Services;
 using Microsoft.AspNetCore.Components;
 
 namespace ErthOnline.Shared
 {
-    public partial class ParentsComponent
+    public partial class ParentsComponent : IDisposable
     {
         [Inject]
         private IRepository Repository { get; set; }
@@ -12,6 +13,11 @@ namespace ErthOnline.Shared
         protected override void OnInitialized()
         {
             Repository.Notify += OnRepositoryChanged;
+        }
+
+        public void Dispose()
+        {
+            Repository.Notify -= OnRepositoryChanged;
         }
 
         private async Task OnRepositoryChanged(string movarethName)

@@ -46,9 +46,12 @@ namespace Blazorise
 
     public class ModalContent : Container
     {
+        [Parameter] public bool IsCentered { get; set; }
+
         protected override string CssClass => "modal-content";
 
-        protected override string Style => "position:relative;max-width:500px;margin:10vh auto;padding:1rem;background:#fff;border-radius:.3rem;";
+        protected override string Style => "position:relative;max-width:500px;margin:10vh auto;padding:1rem;background:#fff;border-radius:.3rem;"
+            + (IsCentered ? "top:50%;margin-top:0;transform:translateY(-50%);" : "");
     }
 
     public class ModalHeader : Container

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Bunit;
@@ -101,6 +103,15 @@ namespace ErthOnline.Tests
             Add(repository, Tabagheh.Tabagheh1Children, NewPerson("دختر", Gender.Female, isAlive: false), NewPerson("نوه", Gender.Male));
             repository.Calc();
             AssertShares(repository, 1, ("نوه پسری", 4.0 / 9), ("نوه دختری", 2.0 / 9), ("نوه", 1.0 / 3));
+
+            //a living grandchild under the first dead son keeps out a great-grandchild under a later one
+            repository = await NewCase(true);
+            Add(repository, Tabagheh.Tabagheh1Children, NewPerson("پسر ۱", Gender.Male, isAlive: false), NewPerson("نوه", Gender.Male));
+            var deadGrandchild = NewPerson("نوه ۲", Gender.Male, isAlive: false);
+            Add(repository, Tabagheh.Tabagheh1Children, NewPerson("پسر ۲", Gender.Male, isAlive: false), deadGrandchild);
+            repository.AddChild(deadGrandchild, NewPerson("نبیره", Gender.Male), Tabagheh.Tabagheh1Children);
+            repository.Calc();
+            AssertShares(repository, 1, ("نوه", 1));
         }
 
         [Fact]
@@ -205,6 +216,25 @@ namespace ErthOnline.Tests
             repository.Calc();
             AssertShares(repository, 1, ("پسرعموی ابوینی", 1));
             Assert.Equal("ماده ۹۳۶ ق.م", repository.ArticleLaws.Single().Id);
+
+            //beside a living mother the exception does not hold: she takes all
+            repository.SetMother("مادر", true);
+            repository.Calc();
+            AssertShares(repository, 1, ("مادر", 1));
+        }
+
+        [Fact]
+        public async Task Calc_RunsAfterThePageIsGoneAndNoneOfItsComponentsIsStillSubscribed()
+        {
+            var cut = Render<MainErthComponent>();
+            await cut.InvokeAsync(() => Repository.LoadMovareth("samples/tabagheh1.json"));
+
+            await DisposeComponentsAsync();
+
+            Assert.Null(typeof(Repository).GetField("Notify", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Repository));
+            Assert.Single(((Delegate)typeof(Repository).GetField("InvalidateResult", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Repository)).GetInvocationList());
+            Repository.Calc();
+            Assert.Equal(5, Repository.SahmolErthes.Count);
         }
 
         [Fact]

@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 namespace ErthOnline.Shared
 {
-    public class TreeViewErth : ComponentBase
+    public class TreeViewErth : ComponentBase, IDisposable
     {
         private Alert AlertErrMessage;
         private Person selectedNode;
@@ -38,6 +38,11 @@ namespace ErthOnline.Shared
             base.OnInitialized();
             InitData();
             Repository.Notify += OnRepositoryChanged;
+        }
+
+        public void Dispose()
+        {
+            Repository.Notify -= OnRepositoryChanged;
         }
 
         private void InitData()

@@ -52,7 +52,7 @@ namespace ErthOnline.Shared
                 modalBuilder.CloseComponent();
                 modalBuilder.AddMarkupContent(9, "\n");
                 modalBuilder.OpenComponent<ModalContent>(10);
-                modalBuilder.AddAttribute(11, "IsCentered", "true");
+                modalBuilder.AddAttribute(11, "IsCentered", true);
                 modalBuilder.AddAttribute(12, "ChildContent", (RenderFragment)(contentBuilder =>
                 {
                     contentBuilder.OpenComponent<ModalHeader>(13);

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using Blazorise;
 using ErthOnline.Models;
@@ -7,7 +8,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 
 namespace ErthOnline.Shared {
-	public class HamsarComponent : ComponentBase {
+	public class HamsarComponent : ComponentBase, IDisposable {
 		[Inject]
 		private IRepository repository {get;set;}
 
@@ -66,6 +67,10 @@ namespace ErthOnline.Shared {
 
 		protected override void OnInitialized() {
 			repository.Notify += OnRepositoryChanged;
+		}
+
+		public void Dispose() {
+			repository.Notify -= OnRepositoryChanged;
 		}
 
 		public async Task OnRepositoryChanged(string movarethName) {

@@ -60,7 +60,7 @@ namespace ErthOnline.Services
 
         public event Func<string, Task>? Notify;
         public event Action<string, ToastLevel>? NotifyOneMessage;
-        public event Action? InvalidateResult;
+        public event Action InvalidateResult = delegate { }; //Raised without a null check, also while no result is shown
 
         public Repository(IJSRuntime jSRuntime, IMapper mapper, HttpClient http)
         {
@@ -486,6 +486,7 @@ namespace ErthOnline.Services
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                NotifyOneMessage("خطا در خواندن فایل", ToastLevel.Error);
             }
             finally
             {
@@ -662,6 +663,8 @@ namespace ErthOnline.Services
             if (_hamsaran.Count() != 0) //زوجه یا زوج ندارند
                 return false;
             if (_father != null && _father.IsAlive)
+                return false;
+            if (_mother != null && _mother.IsAlive)
                 return false;
 
             if (HasAtleastOneAliveHair(_children))
@@ -1669,7 +1672,7 @@ namespace ErthOnline.Services
             _amam = RemoveEndlessRoots(_amam);
             _brothersAndSisters = RemoveEndlessRoots(_brothersAndSisters);
 
-            Notify(MovarethFullName); //To tree page get nofity
+            Notify?.Invoke(MovarethFullName); //To tree page get nofity
         }
 
         private List<Person> ExtractAllHeirsWithDarajehLessThanOrEqual(List<Person> nodes, int darajeh)
@@ -1700,7 +1703,7 @@ namespace ErthOnline.Services
                     return returnValue;
                 }
                 if (node.Children != null)
-                    returnValue = FindSmallestDarajehOfAliveHiers(node.Children);
+                    returnValue = Math.Min(returnValue, FindSmallestDarajehOfAliveHiers(node.Children));
             }
             return returnValue;
         }

@@ -31,7 +31,8 @@ namespace ErthOnline.Services
         {
             try
             {
-                var movareth = await JsonSerializer.DeserializeAsync<PersonVM>(file.OpenReadStream(), jsonOptions);
+                await using var stream = file.OpenReadStream();
+                var movareth = await JsonSerializer.DeserializeAsync<PersonVM>(stream, jsonOptions);
                 if (movareth != null)
                     return (true, "پرونده " + movareth.FullName + " با موفقیت بارگذاری شد", movareth);
             }
