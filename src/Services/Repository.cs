@@ -62,10 +62,10 @@ namespace ErthOnline.Services
         public event Action<string, ToastLevel>? NotifyOneMessage;
         public event Action InvalidateResult = delegate { }; //Raised without a null check, also while no result is shown
 
-        public Repository(IJSRuntime jSRuntime, IMapper mapper, HttpClient http)
+        public Repository(IJSRuntime jsRuntime, IMapper mapper, HttpClient http)
         {
             _mapper = mapper;
-            _jsRuntime = jSRuntime;
+            _jsRuntime = jsRuntime;
             _http = http;
             _children = new List<Person>();
         }
@@ -224,18 +224,18 @@ namespace ErthOnline.Services
             }
         }
 
-        Person? FindPersonById(int AutoId, List<Person> children)
+        Person? FindPersonById(int idAuto, List<Person> children)
         {
             foreach (var person in children)
             {
                 if (person.Children != null)
                 {
-                    var temp = FindPersonById(AutoId, person.Children);
+                    var temp = FindPersonById(idAuto, person.Children);
                     if (temp != null)
                         return temp;
                 }
 
-                if (person.IdAuto == AutoId)
+                if (person.IdAuto == idAuto)
                     return person;
             }
             return null;
@@ -258,11 +258,11 @@ namespace ErthOnline.Services
             {
                 Console.WriteLine($"{dsce.FullName} with AutoId={dsce.IdAuto}");
                 if (dsce.Children != null)
-                    showChildrenOf(dsce.Children);
+                    ShowChildrenOf(dsce.Children);
             }
         }
 
-        private void showChildrenOf(List<Person> children)
+        private void ShowChildrenOf(List<Person> children)
         {
             IsWorking = true;
 
@@ -272,7 +272,7 @@ namespace ErthOnline.Services
                 {
                     Console.WriteLine($"{dsce.FullName} with AutoId={dsce.IdAuto}");
                     if (dsce.Children != null)
-                        showChildrenOf(dsce.Children);
+                        ShowChildrenOf(dsce.Children);
                 }
             }
             catch (Exception ex)
@@ -442,8 +442,8 @@ namespace ErthOnline.Services
 
             try
             {
-                var sample1 = await _http.GetFromJsonAsync<PersonVM>(strFileName);
-                await FillFieldsAfterLoadFile(sample1);
+                var sample = await _http.GetFromJsonAsync<PersonVM>(strFileName);
+                await FillFieldsAfterLoadFile(sample);
                 NotifyOneMessage("با موفقیت بارگذاری شد", ToastLevel.Success);
             }
             catch (Exception ex)
@@ -667,22 +667,22 @@ namespace ErthOnline.Services
             if (_mother != null && _mother.IsAlive)
                 return false;
 
-            if (HasAtleastOneAliveHair(_children))
+            if (HasAtLeastOneAliveHeir(_children))
                 return false;
-            if (HasAtleastOneAliveHair(_brothersAndSisters))
+            if (HasAtLeastOneAliveHeir(_brothersAndSisters))
                 return false;
-            if (HasAtleastOneAliveHair(_ajdad))
+            if (HasAtLeastOneAliveHeir(_ajdad))
                 return false;
-            if (HasAtleastOneAliveHair(_akhval))
+            if (HasAtLeastOneAliveHeir(_akhval))
                 return false;
 
-            if (IsAmooAbiAndPerarAmooAbavainiAreAlone())
+            if (IsAmooAbiAndPesarAmooAbavainiAreAlone())
                 return true;
 
             return false;
         }
 
-        private bool IsAmooAbiAndPerarAmooAbavainiAreAlone()
+        private bool IsAmooAbiAndPesarAmooAbavainiAreAlone()
         {
             var allAmam = AllAliveAmam();
 
@@ -724,13 +724,13 @@ namespace ErthOnline.Services
             return allAmam;
         }
 
-        private bool HasAtleastOneAliveHair(List<Person> tree)
+        private bool HasAtLeastOneAliveHeir(List<Person> tree)
         {
             foreach (var person in tree)
             {
                 if (person.IsAlive)
                     return true;
-                if (person.Children != null && HasAtleastOneAliveHair(person.Children))
+                if (person.Children != null && HasAtLeastOneAliveHeir(person.Children))
                     return true;
             }
             return false;
@@ -1035,29 +1035,29 @@ namespace ErthOnline.Services
             }
 
             if ((tabagheh & Tabagheh.Tabagheh1Children) == Tabagheh.Tabagheh1Children)
-                AddSahomelErthesOfATree(_children);
+                AddSahmolErthesOfATree(_children);
 
             if ((tabagheh & Tabagheh.Tabagheh2Ajdad) == Tabagheh.Tabagheh2Ajdad)
-                AddSahomelErthesOfATree(_ajdad);
+                AddSahmolErthesOfATree(_ajdad);
 
             if ((tabagheh & Tabagheh.Tabagheh2BS) == Tabagheh.Tabagheh2BS)
-                AddSahomelErthesOfATree(_brothersAndSisters);
+                AddSahmolErthesOfATree(_brothersAndSisters);
 
             if ((tabagheh & Tabagheh.Tabagheh3Akhval) == Tabagheh.Tabagheh3Akhval)
-                AddSahomelErthesOfATree(_akhval);
+                AddSahmolErthesOfATree(_akhval);
 
             if ((tabagheh & Tabagheh.Tabagheh3Amam) == Tabagheh.Tabagheh3Amam)
-                AddSahomelErthesOfATree(_amam);
+                AddSahmolErthesOfATree(_amam);
         }
 
-        private void AddSahomelErthesOfATree(List<Person> people)
+        private void AddSahmolErthesOfATree(List<Person> people)
         {
             foreach (var person in people)
             {
                 if (person.IsAlive)
                     SahmolErthes.Add(_mapper.Map<SahmolErth>(person));
                 else if (person.Children != null && person.Children.Count > 0)
-                    AddSahomelErthesOfATree(person.Children);
+                    AddSahmolErthesOfATree(person.Children);
             }
         }
 
@@ -1229,27 +1229,27 @@ namespace ErthOnline.Services
                 else
                     CalcErthByFarzOfZoj(false);
             }
-            var aliveBrothersAndSistersAmmi = _brothersAndSisters.Where(p => p.AbiOmmi == AbiOmmi.Ommi);
-            var aliveAjdadAmmi = _ajdad.Where(p => p.AbiOmmi == AbiOmmi.Ommi);
-            int countBAndSAmmi = aliveBrothersAndSistersAmmi.Count();
-            int countAjdadAmmi = aliveAjdadAmmi.Count();
+            var brothersAndSistersAmmi = _brothersAndSisters.Where(p => p.AbiOmmi == AbiOmmi.Ommi);
+            var ajdadAmmi = _ajdad.Where(p => p.AbiOmmi == AbiOmmi.Ommi);
+            int countBAndSAmmi = brothersAndSistersAmmi.Count();
+            int countAjdadAmmi = ajdadAmmi.Count();
 
             if (countBAndSAmmi == 1 && countAjdadAmmi == 0)
             {
                 AddToArticleLaws("ماده ۹۲۲ با لحاظ دو ماده ۹۰۳ و ۹۲۳ قوم", "کلاله امی منفرد یک ششم ترکه را به فرض می برد. و اگر مرده باشد سهم او به فرزندانش به قاعده ذکور مساوی اناث می رسد");
-                aliveBrothersAndSistersAmmi.First().SahmByFarz = 1.0 / 6;
-                CalcSubNodesSahmsByZokoorEqualEnath(aliveBrothersAndSistersAmmi.First());
+                brothersAndSistersAmmi.First().SahmByFarz = 1.0 / 6;
+                CalcSubNodesSahmsByZokoorEqualEnath(brothersAndSistersAmmi.First());
             }
             else if (countBAndSAmmi > 0 || countAjdadAmmi > 0)
             {
                 AddToArticleLaws("ماده ۹۲۴ و ۹۰۵ ق.م", "خویشاوندان امی جمعا یک سوم ترکه را به فرض می برند که بین آنها یا فرزندانشان(یا اگر جد و جده باشند والدینشان) به قاعده ذکور مساوی اناث تقسیم می شود");
                 var sahmPerEach = 1.0 / 3 / (countAjdadAmmi + countBAndSAmmi);
-                foreach (var ajdad in aliveAjdadAmmi)
+                foreach (var ajdad in ajdadAmmi)
                 {
                     ajdad.SahmByFarz = sahmPerEach;
                     CalcSubNodesSahmsByZokoorEqualEnath(ajdad);
                 }
-                foreach (var bs in aliveBrothersAndSistersAmmi)
+                foreach (var bs in brothersAndSistersAmmi)
                 {
                     bs.SahmByFarz = sahmPerEach;
                     CalcSubNodesSahmsByZokoorEqualEnath(bs);
@@ -1258,8 +1258,8 @@ namespace ErthOnline.Services
 
             var bsAbiOmmi = _brothersAndSisters.Where(p => p.AbiOmmi == AbiOmmi.Abavaini || p.AbiOmmi == AbiOmmi.Abi);
             var bsAbiOmmiEnath = bsAbiOmmi.Where(p => p.Gender == Gender.Female);
-            var ajdadAbiEnath = _ajdad.Where(p => p.AbiOmmi == AbiOmmi.Abi);
-            if (bsAbiOmmi.Count() > 0 && bsAbiOmmi.Count() + ajdadAbiEnath.Count() == bsAbiOmmiEnath.Count()) //احتمال وجود جد و جده ابی - حاجب بودن آنها
+            var ajdadAbi = _ajdad.Where(p => p.AbiOmmi == AbiOmmi.Abi);
+            if (bsAbiOmmi.Count() > 0 && bsAbiOmmi.Count() + ajdadAbi.Count() == bsAbiOmmiEnath.Count()) //احتمال وجود جد و جده ابی - حاجب بودن آنها
             {
                 AddToArticleLaws("", "انحصار خویشاوندان ابی یا ابوینی به خواهر یا خواهران ابی یا ابوینی");
                 if (bsAbiOmmiEnath.Count() == 1)
@@ -1278,7 +1278,7 @@ namespace ErthOnline.Services
                     }
                 }
 
-                var sum = 1 - SumOfFarzhaTabaghe2();
+                var sum = 1 - SumOfFarzhaTabagheh2();
                 if (sum > 0)
                 {
                     AddToArticleLaws("ماده ۹۰۵ و ۹۱۹ ق.م", "جمع فرضها کمتر از یک است که باید بین فرض برها یعنی خواهران ابی یا ابوینی به تساوی رد شود و در صورت فوت ایشان به قاعده ذکور دو برابر اناث بین فرزندانشان تقسیم شود");
@@ -1301,25 +1301,25 @@ namespace ErthOnline.Services
 
                 }
             }
-            else if (ajdadAbiEnath.Count() + bsAbiOmmi.Count() > 0)
+            else if (ajdadAbi.Count() + bsAbiOmmi.Count() > 0)
             {
                 AddToArticleLaws("ماده ۹۲۰ ق.م", "به خاطر عدم انحصار وراث ابی یا ابوینی به خواهر یا خواهران، خویشاوندان ابوینی یا ابی طبقه دوم به قرابت و به قاعده ذکور دو برابر اناث بقیه ترکه را می برند");
-                var sumOfFarz = SumOfFarzhaTabaghe2();
+                var sumOfFarz = SumOfFarzhaTabagheh2();
                 Console.WriteLine($"مجموع فروض طبقه دوم: {sumOfFarz}");
                 if (sumOfFarz > 1)
                 {
                     Console.WriteLine("خطا: اینجا نباید جمع فروض بیش از یک می شد!!");
                     throw new Exception("در این شرایط جمع فرضها باید کمتر از یک باشد");
                 }
-                var countMaleAbiOmmi = ajdadAbiEnath.Count(p => p.Gender == Gender.Male) +
+                var countMaleAbiOmmi = ajdadAbi.Count(p => p.Gender == Gender.Male) +
                     bsAbiOmmi.Count(p => p.Gender == Gender.Male);
-                var countFemaleAbiOmmi = ajdadAbiEnath.Count(p => p.Gender == Gender.Female) +
+                var countFemaleAbiOmmi = ajdadAbi.Count(p => p.Gender == Gender.Female) +
                     bsAbiOmmi.Count(p => p.Gender == Gender.Female);
                 var countNeutralAbiOmmi = bsAbiOmmi.Count(p => p.Gender == Gender.Neutral);
                 var sahamCurrent = (1 - sumOfFarz) / ((countMaleAbiOmmi * 2) + (countNeutralAbiOmmi * 1.5) + countFemaleAbiOmmi);
 
                 //به قاعده ذکور دو برابر اناث از باقیمانده سهم برند
-                foreach (var ajdad in ajdadAbiEnath)
+                foreach (var ajdad in ajdadAbi)
                 {
                     switch (ajdad.Gender)
                     {
@@ -1355,21 +1355,21 @@ namespace ErthOnline.Services
             else
             {
                 AddToArticleLaws("ماده ۹۰۵ و ۹۲۱ و ۹۲۳ و ۹۲۴", "باقیمانده ترکه بین خویشاوندان امی به قاعده ذکور برابر با اناث رد می شود");
-                var sumOfFarz = SumOfFarzhaTabaghe2();
+                var sumOfFarz = SumOfFarzhaTabagheh2();
                 Console.WriteLine($"مجموع فروض طبقه دوم: {sumOfFarz}");
                 if (sumOfFarz >= 1)
                 {
                     Console.WriteLine("خطا: اینجا باید جمع فروض کمتر از یک می شد!!");
                     throw new Exception("در این شرایط جمع فرضها باید کمتر از یک باشد");
                 }
-                var countSyA = countBAndSAmmi + countAjdadAmmi;
-                var currentSaham = (1 - sumOfFarz) / countSyA;
-                foreach (var ajdadAmmi in aliveAjdadAmmi)
+                var countAmmi = countBAndSAmmi + countAjdadAmmi;
+                var currentSaham = (1 - sumOfFarz) / countAmmi;
+                foreach (var ajdad in ajdadAmmi)
                 {
-                    ajdadAmmi.SahmByRad = currentSaham;
-                    CalcSubNodesSahmsByZokoorEqualEnath(ajdadAmmi);
+                    ajdad.SahmByRad = currentSaham;
+                    CalcSubNodesSahmsByZokoorEqualEnath(ajdad);
                 }
-                foreach (var bsAmmi in aliveBrothersAndSistersAmmi)
+                foreach (var bsAmmi in brothersAndSistersAmmi)
                 {
                     bsAmmi.SahmByRad = currentSaham;
                     CalcSubNodesSahmsByZokoorEqualEnath(bsAmmi);
@@ -1379,7 +1379,7 @@ namespace ErthOnline.Services
             CreateSahmolErthes(Tabagheh.Tabagheh2Ajdad | Tabagheh.Tabagheh2BS | Tabagheh.Hamsar);
         }
 
-        private double SumOfFarzhaTabaghe2()
+        private double SumOfFarzhaTabagheh2()
         {
             var sumOfFarzha = 0.0;
             if (_hamsaran != null)
@@ -1494,13 +1494,13 @@ namespace ErthOnline.Services
             {
                 CalcSubNodesSahmsByZokoorEqualEnath(dayeMadari);
             }
-            foreach (var amMoadari in _amam.Where(p => p.AbiOmmi == AbiOmmi.Abavaini || p.AbiOmmi == AbiOmmi.Abi))
+            foreach (var am in _amam.Where(p => p.AbiOmmi == AbiOmmi.Abavaini || p.AbiOmmi == AbiOmmi.Abi))
             {
-                CalcSubNodesSahmsByZokoor2TimesOfEnath(amMoadari);
+                CalcSubNodesSahmsByZokoor2TimesOfEnath(am);
             }
-            foreach (var amMoadari in _amam.Where(p => p.AbiOmmi == AbiOmmi.Ommi))
+            foreach (var am in _amam.Where(p => p.AbiOmmi == AbiOmmi.Ommi))
             {
-                CalcSubNodesSahmsByZokoorEqualEnath(amMoadari);
+                CalcSubNodesSahmsByZokoorEqualEnath(am);
             }
 
 
@@ -1515,28 +1515,28 @@ namespace ErthOnline.Services
             AddToArticleLaws("ماده ۹۳۴ و ۹۳۵ ق.م", "اعمام باقیمانده ترکه را پس از کسر فرض اخوال -در صورت وجود- به قرابت می برند");
 
             var remainOfTarakeh = tarakeh;
-            var amamAmoOmmiEnath = _amam.Where(p => p.AbiOmmi == AbiOmmi.Ommi);
+            var amamAmmi = _amam.Where(p => p.AbiOmmi == AbiOmmi.Ommi);
             var amamAbiOmmi = _amam.Where(p => p.AbiOmmi == AbiOmmi.Abavaini || p.AbiOmmi == AbiOmmi.Abi);
 
-            if (amamAmoOmmiEnath.Count() == 1)
+            if (amamAmmi.Count() == 1)
             {
                 AddToArticleLaws("ماده ۹۳۵ ق.م", "عمو یا عمه امی منفرد یک ششم از سهم اعمام را به قرابت می برد");
-                amamAmoOmmiEnath.First().SahmByGherabat = tarakeh * (1.0 / 6);
+                amamAmmi.First().SahmByGherabat = tarakeh * (1.0 / 6);
                 remainOfTarakeh -= tarakeh * (1.0 / 6);
             }
-            else if (amamAmoOmmiEnath.Count() > 1)
+            else if (amamAmmi.Count() > 1)
             {
                 AddToArticleLaws("ماده ۹۳۵ ق.م", "اعمام امی متعدد یک سوم از سهم اعمام را به قرابت و به قاعده ذکور مساوی اناث می برند");
-                foreach (var amamAmmi in amamAmoOmmiEnath)
+                foreach (var am in amamAmmi)
                 {
-                    amamAmmi.SahmByGherabat = tarakeh * (1.0 / 3) / amamAmoOmmiEnath.Count();
+                    am.SahmByGherabat = tarakeh * (1.0 / 3) / amamAmmi.Count();
                 }
                 remainOfTarakeh -= tarakeh * (1.0 / 3);
             }
 
             if (amamAbiOmmi.Count() > 0)
             {
-                if (amamAmoOmmiEnath.Count() == 0)
+                if (amamAmmi.Count() == 0)
                     AddToArticleLaws("ماده ۹۳۵ ق.م", "سهم اعمام بین اعمام ابوینی یا ابی به قاعده ذکور دو برابر اناث تقسیم می شود");
                 else
                     AddToArticleLaws("ماده ۹۳۵ ق.م", "باقیمانده سهم اعمام بین اعمام ابوینی یا ابی به قاعده ذکور دو برابر اناث تقسیم می شود");
@@ -1565,9 +1565,9 @@ namespace ErthOnline.Services
             }
             else
             {
-                foreach (var amamAmmi in amamAmoOmmiEnath)
+                foreach (var am in amamAmmi)
                 {
-                    amamAmmi.SahmByRad = remainOfTarakeh / amamAmoOmmiEnath.Count();
+                    am.SahmByRad = remainOfTarakeh / amamAmmi.Count();
                 }
             }
         }
@@ -1579,69 +1579,69 @@ namespace ErthOnline.Services
 
             var remainOfFarz = farzOrRadKol;
 
-            var aliveAmoAkhval = _akhval.Where(p => p.AbiOmmi == AbiOmmi.Ommi);
-            var aliveAkhvalAbiOmmi = _akhval.Where(p => p.AbiOmmi == AbiOmmi.Abavaini || p.AbiOmmi == AbiOmmi.Abi);
+            var akhvalAmmi = _akhval.Where(p => p.AbiOmmi == AbiOmmi.Ommi);
+            var akhvalAbiOmmi = _akhval.Where(p => p.AbiOmmi == AbiOmmi.Abavaini || p.AbiOmmi == AbiOmmi.Abi);
 
-            double farzOfAmoOmmiAlone = remainOfFarz;
-            if (aliveAkhvalAbiOmmi.Count() > 0)
+            double farzOfAkhvalAmmi = remainOfFarz;
+            if (akhvalAbiOmmi.Count() > 0)
             {
-                if (aliveAmoAkhval.Count() == 1)
-                    farzOfAmoOmmiAlone = remainOfFarz * (1.0 / 6);
-                else if (aliveAmoAkhval.Count() > 1)
-                    farzOfAmoOmmiAlone = remainOfFarz * (1.0 / 3);
+                if (akhvalAmmi.Count() == 1)
+                    farzOfAkhvalAmmi = remainOfFarz * (1.0 / 6);
+                else if (akhvalAmmi.Count() > 1)
+                    farzOfAkhvalAmmi = remainOfFarz * (1.0 / 3);
                 else
-                    farzOfAmoOmmiAlone = 0;
+                    farzOfAkhvalAmmi = 0;
             }
             else
             {
-                farzOfAmoOmmiAlone = remainOfFarz;
+                farzOfAkhvalAmmi = remainOfFarz;
             }
 
 
-            if (aliveAmoAkhval.Count() == 1)
+            if (akhvalAmmi.Count() == 1)
             {
                 if (calcForFarz)
                 {
-                    if (aliveAkhvalAbiOmmi.Count() > 0)
+                    if (akhvalAbiOmmi.Count() > 0)
                         AddToArticleLaws("ماده ۹۳۵ ق.م", "خاله یا دایی امی منفرد یک ششم از یک سوم فرض اخوال را می برد");
                     else
                         AddToArticleLaws("ماده ۹۳۵ ق.م", "با توجه به فقدان اخوال ابی یا ابوینی کل یک سوم سهم اخوال به اخوال امی می‌رسد");
                 }
                 if (calcForFarz)
-                    aliveAmoAkhval.First().SahmByFarz = farzOfAmoOmmiAlone;
+                    akhvalAmmi.First().SahmByFarz = farzOfAkhvalAmmi;
                 else
-                    aliveAmoAkhval.First().SahmByRad = farzOfAmoOmmiAlone;
+                    akhvalAmmi.First().SahmByRad = farzOfAkhvalAmmi;
             }
-            else if (aliveAmoAkhval.Count() > 1)
+            else if (akhvalAmmi.Count() > 1)
             {
                 if (calcForFarz)
                 {
-                    if (aliveAkhvalAbiOmmi.Count() > 0)
+                    if (akhvalAbiOmmi.Count() > 0)
                         AddToArticleLaws("ماده ۹۳۵ ق.م", "اخوال امی متعدد یک سوم از یک سوم فرض اخوال را به فرض می برند");
                     else
                         AddToArticleLaws("ماده ۹۳۵ ق.م", "با توجه به فقدان اخوال ابی یا ابوینی کل یک سوم سهم اخوال به اخوال امی می‌رسد");
                 }
 
-                var singleSahm = farzOfAmoOmmiAlone / aliveAmoAkhval.Count();
-                foreach (var aA in aliveAmoAkhval)
+                var singleSahm = farzOfAkhvalAmmi / akhvalAmmi.Count();
+                foreach (var ammi in akhvalAmmi)
                 {
                     if (calcForFarz)
-                        aA.SahmByFarz = singleSahm;
+                        ammi.SahmByFarz = singleSahm;
                     else
-                        aA.SahmByRad = singleSahm;
+                        ammi.SahmByRad = singleSahm;
                 }
             }
 
-            remainOfFarz -= farzOfAmoOmmiAlone;
-            var farzOfRow = remainOfFarz / aliveAkhvalAbiOmmi.Count();
-            if (calcForFarz && aliveAkhvalAbiOmmi.Count() > 0)
+            remainOfFarz -= farzOfAkhvalAmmi;
+            var farzOfRow = remainOfFarz / akhvalAbiOmmi.Count();
+            if (calcForFarz && akhvalAbiOmmi.Count() > 0)
                 AddToArticleLaws("ماده ۹۳۵ ق.م", "اخوال ابی یا ابوینی باقیمانده سهم اخوال یعنی باقیمانده یک سوم را پس از کسر فرض احتمالی اخوال امی به فرض می برند");
-            foreach (var aAA in aliveAkhvalAbiOmmi)
+            foreach (var abavainiOrAbi in akhvalAbiOmmi)
             {
                 if (calcForFarz)
-                    aAA.SahmByFarz = farzOfRow;
+                    abavainiOrAbi.SahmByFarz = farzOfRow;
                 else
-                    aAA.SahmByRad = farzOfRow;
+                    abavainiOrAbi.SahmByRad = farzOfRow;
             }
         }
         #endregion
@@ -1651,19 +1651,19 @@ namespace ErthOnline.Services
         /// </summary>
         void CleanAllTrees()
         {
-            int darajehMini = FindSmallestDarajehOfAliveHiers(_children);
+            int darajehMini = FindSmallestDarajehOfAliveHeirs(_children);
             _children = ExtractAllHeirsWithDarajehLessThanOrEqual(_children, darajehMini);
 
-            darajehMini = FindSmallestDarajehOfAliveHiers(_ajdad);
+            darajehMini = FindSmallestDarajehOfAliveHeirs(_ajdad);
             _ajdad = ExtractAllHeirsWithDarajehLessThanOrEqual(_ajdad, darajehMini);
 
-            darajehMini = FindSmallestDarajehOfAliveHiers(_akhval);
+            darajehMini = FindSmallestDarajehOfAliveHeirs(_akhval);
             _akhval = ExtractAllHeirsWithDarajehLessThanOrEqual(_akhval, darajehMini);
 
-            darajehMini = FindSmallestDarajehOfAliveHiers(_amam);
+            darajehMini = FindSmallestDarajehOfAliveHeirs(_amam);
             _amam = ExtractAllHeirsWithDarajehLessThanOrEqual(_amam, darajehMini);
 
-            darajehMini = FindSmallestDarajehOfAliveHiers(_brothersAndSisters);
+            darajehMini = FindSmallestDarajehOfAliveHeirs(_brothersAndSisters);
             _brothersAndSisters = ExtractAllHeirsWithDarajehLessThanOrEqual(_brothersAndSisters, darajehMini);
 
             _children = RemoveEndlessRoots(_children);
@@ -1691,7 +1691,7 @@ namespace ErthOnline.Services
             return people;
         }
 
-        private int FindSmallestDarajehOfAliveHiers(List<Person> nodes)
+        private int FindSmallestDarajehOfAliveHeirs(List<Person> nodes)
         {
             int returnValue = Int32.MaxValue;
 
@@ -1703,7 +1703,7 @@ namespace ErthOnline.Services
                     return returnValue;
                 }
                 if (node.Children != null)
-                    returnValue = Math.Min(returnValue, FindSmallestDarajehOfAliveHiers(node.Children));
+                    returnValue = Math.Min(returnValue, FindSmallestDarajehOfAliveHeirs(node.Children));
             }
             return returnValue;
         }
