@@ -27,7 +27,7 @@ namespace ErthOnline.Services
 
         public string? MovarethFullName { get; set; }
 
-        List<Person> _hamsaran { get; set; } = new List<Person>();
+        List<Person> _hamsaran = new List<Person>();
 
         public List<ArticleLaw> ArticleLaws { get; set; } = new List<ArticleLaw>();
 
@@ -90,9 +90,8 @@ namespace ErthOnline.Services
                             break;
                         case Tabagheh.Tabagheh2Ajdad:
                             //Check if child is exist in grandparents; return error
-                            var aCurrentGrandParents = GetAjdad(); ;
-                            var temp = aCurrentGrandParents?.FirstOrDefault(p => p.AbiOmmi == child.AbiOmmi && p.Gender == child.Gender && p.Darajeh == 1);
-                            if (temp != null)
+                            var duplicate = _ajdad.FirstOrDefault(p => p.AbiOmmi == child.AbiOmmi && p.Gender == child.Gender && p.Darajeh == 1);
+                            if (duplicate != null)
                                 throw new Exception("نسب تکراری:‌ (" + child.ToString() + ") قبلا اضافه شده است");
 
                             child.IdAuto = NextIdAuto(_ajdad, 200); //Category Grandparents: 200-299
@@ -409,7 +408,7 @@ namespace ErthOnline.Services
                 var person = new PersonVM
                 {
                     FullName = MovarethFullName,
-                    Gender = MovarethGender == true ? Gender.Male : Gender.Female,
+                    Gender = MovarethGender ? Gender.Male : Gender.Female,
                     IsAlive = false,
                     Ajdad = _mapper.Map<List<PersonVM>>(_ajdad),
                     Akhval = _mapper.Map<List<PersonVM>>(_akhval),
@@ -801,8 +800,8 @@ namespace ErthOnline.Services
             AddToArticleLaws("", "محاسبه ارث طبقه اول:");
 
             var haveChildren = _children?.Count > 0;
-            var isFatherAlive = _father != null && _father.IsAlive == true;
-            var isMotherAlive = _mother != null && _mother.IsAlive == true;
+            var isFatherAlive = _father != null && _father.IsAlive;
+            var isMotherAlive = _mother != null && _mother.IsAlive;
 
             if (isMotherAlive)
                 CalcErthByFarzOfMother(haveChildren, isFatherAlive);
@@ -850,7 +849,7 @@ namespace ErthOnline.Services
                 {
                     AddToArticleLaws("ماده ۹۰۵ ق.م", "باقیمانده ترکه به مادر رد می شود");
                 }
-                else if (MovarethGender == true)
+                else if (MovarethGender)
                 {
                     AddToArticleLaws("ماده ۹۰۶ ق.م", "چون زوجه از رد محروم است باقیمانده سهام به مادر رد می شود");
                 }
@@ -1224,7 +1223,7 @@ namespace ErthOnline.Services
 
             if (_hamsaran.Count > 0)
             {
-                if (MovarethGender == true)
+                if (MovarethGender)
                     CalcErthByFarzOfZojat(false);
                 else
                     CalcErthByFarzOfZoj(false);
@@ -1699,8 +1698,7 @@ namespace ErthOnline.Services
             {
                 if (node.IsAlive && node.Darajeh < returnValue)
                 {
-                    returnValue = node.Darajeh;
-                    return returnValue;
+                    return node.Darajeh;
                 }
                 if (node.Children != null)
                     returnValue = Math.Min(returnValue, FindSmallestDarajehOfAliveHeirs(node.Children));
