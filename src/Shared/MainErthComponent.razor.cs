@@ -187,7 +187,7 @@ namespace ErthOnline.Shared
         private void BuildMovarethBody(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MovarethComponent>(64);
-            builder.AddAttribute(65, "OnMovarethChanged", EventCallback.Factory.Create<bool>(this, _ => MovarethOrHamsaranHaveChaned()));
+            builder.AddAttribute(65, "OnMovarethChanged", EventCallback.Factory.Create<bool>(this, _ => MovarethOrHamsaranHaveChanged()));
             builder.CloseComponent();
             builder.OpenComponent<Divider>(67);
             builder.CloseComponent();
@@ -256,7 +256,7 @@ namespace ErthOnline.Shared
             repository.NotifyOneMessage -= OnGetANotifyMessageFromRepository;
         }
 
-        private void MovarethOrHamsaranHaveChaned()
+        private void MovarethOrHamsaranHaveChanged()
         {
             this.StateHasChanged();
             needToRefresh = true;
@@ -274,7 +274,7 @@ namespace ErthOnline.Shared
 
         private async Task LoadFromJson(InputFileChangeEventArgs e)
         {   
-            allAccordionVisibility(false);
+            SetAllAccordionsVisibility(false);
             await repository.LoadMovareth(e.File);
             ShowHamsar();
         }
@@ -287,18 +287,18 @@ namespace ErthOnline.Shared
         private async Task OpenSampleFile(string strFilePath)
         {
             Console.WriteLine(strFilePath);
-            allAccordionVisibility(false);
+            SetAllAccordionsVisibility(false);
             await repository.LoadMovareth(strFilePath);
             ShowHamsar();
         }
 
         private async Task NewProject(NewMovarethVM person)
         {
-            allAccordionVisibility(false);
+            SetAllAccordionsVisibility(false);
             await repository.NewFile(person);
         }
 
-        private void allAccordionVisibility(bool visible)
+        private void SetAllAccordionsVisibility(bool visible)
         {
             movarethVisible = visible;
             tabagheh1Visible = visible;

@@ -192,7 +192,7 @@ namespace ErthOnline.Shared
             StateHasChanged();
         }
 
-        private void CloseErrorMesage()
+        private void CloseErrorMessage()
         {
             AlertErrMessage.Hide();
         }
@@ -346,7 +346,7 @@ namespace ErthOnline.Shared
                 alertBuilder.CloseComponent();
                 alertBuilder.AddMarkupContent(81, "\n");
                 alertBuilder.OpenComponent<CloseButton>(82);
-                alertBuilder.AddAttribute(83, "Clicked", EventCallback.Factory.Create(this, CloseErrorMesage));
+                alertBuilder.AddAttribute(83, "Clicked", EventCallback.Factory.Create(this, CloseErrorMessage));
                 alertBuilder.AddAttribute(84, "style", "float: left;");
                 alertBuilder.CloseComponent();
             }));
