@@ -7,16 +7,17 @@ using Microsoft.JSInterop;
 using System;
 using System.Threading.Tasks;
 using ErthOnline.Models;
+using ErthOnline.Services;
 namespace ErthOnline.Shared
 {
     public class MainErthComponent : ComponentBase, IDisposable
     {
         [Inject]
-        private ErthOnline.Services.ToastService toastService { get; set; }
+        private ToastService toastService { get; set; }
         [Inject]
         private IJSRuntime JsRuntime { get; set; }
         [Inject]
-        private ErthOnline.Services.IRepository repository { get; set; }
+        private IRepository repository { get; set; }
 
         private bool tabagheh1Visible = false;
         private bool tabagheh2Visible = false;
@@ -61,7 +62,7 @@ namespace ErthOnline.Shared
                 "مشخصات مورث و همسر(ان)", BuildMovarethBody);
 
             builder.OpenComponent<Divider>(76);
-            builder.AddAttribute(77, "DividerType", (DividerType?)DividerType.TextContent);
+            builder.AddAttribute(77, "DividerType", DividerType.TextContent);
             builder.AddAttribute(78, "Text", "طبقات سه\u200Cگانه");
             builder.CloseComponent();
 
@@ -69,21 +70,21 @@ namespace ErthOnline.Shared
                 "طبقه اول", BuildTabagheh1Body);
 
             builder.OpenComponent<Divider>(105);
-            builder.AddAttribute(106, "DividerType", (DividerType?)DividerType.Dotted);
+            builder.AddAttribute(106, "DividerType", DividerType.Dotted);
             builder.CloseComponent();
 
             AddAccordion(builder, 108, tabagheh2Visible, () => tabagheh2Visible = !tabagheh2Visible,
                 "طبقه دوم", BuildTabagheh2Body);
 
             builder.OpenComponent<Divider>(134);
-            builder.AddAttribute(135, "DividerType", (DividerType?)DividerType.Dotted);
+            builder.AddAttribute(135, "DividerType", DividerType.Dotted);
             builder.CloseComponent();
 
             AddAccordion(builder, 137, tabagheh3Visible, () => tabagheh3Visible = !tabagheh3Visible,
                 "طبقه سوم", BuildTabagheh3Body);
 
             builder.OpenComponent<Divider>(163);
-            builder.AddAttribute(164, "DividerType", (DividerType?)DividerType.Dotted);
+            builder.AddAttribute(164, "DividerType", DividerType.Dotted);
             builder.CloseComponent();
 
             builder.OpenComponent<CalculateErth>(166);
@@ -247,7 +248,7 @@ namespace ErthOnline.Shared
 
         protected override void OnInitialized()
         {
-            repository.NotifyOneMessage += new Action<string, ErthOnline.Services.ToastLevel>(OnGetANotifyMessageFromRepository);
+            repository.NotifyOneMessage += OnGetANotifyMessageFromRepository;
 
         }
 
@@ -258,7 +259,7 @@ namespace ErthOnline.Shared
 
         private void MovarethOrHamsaranHaveChanged()
         {
-            this.StateHasChanged();
+            StateHasChanged();
             needToRefresh = true;
         }
         private void ShowHamsar()
@@ -306,7 +307,7 @@ namespace ErthOnline.Shared
             tabagheh3Visible = visible;
         }
 
-        private void OnGetANotifyMessageFromRepository(string msg, ErthOnline.Services.ToastLevel level)
+        private void OnGetANotifyMessageFromRepository(string msg, ToastLevel level)
         {
             toastService.ShowToast(msg, level);
         }
